@@ -248,11 +248,11 @@ namespace Dbasic {
                 tdRunning = System.Threading.Thread.CurrentThread;
                 b4pdir = Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase);
                 cPPC = "true";
-                // CodeBase comes back as a "file:\" URI, and the 6-character prefix is cut to
-                // leave a plain directory. cPPC stays "true" unless this prefix was present and
-                // the platform is not Windows CE.
-                if (b4pdir.StartsWith("file:\\")) {
-                    b4pdir = b4pdir.Remove(0, 6);
+                // CodeBase comes back as a "file:\" URI (a "file:/" one under Mono), and the
+                // "file:\" or "file:" prefix is cut to leave a plain directory. cPPC stays "true"
+                // unless this prefix was present and the platform is not Windows CE.
+                if (b4pdir.StartsWith("file:\\") || b4pdir.StartsWith("file:/")) {
+                    b4pdir = b4pdir.Remove(0, b4pdir.StartsWith("file:\\") ? 6 : 5);
                     if (Environment.OSVersion.Platform != PlatformID.WinCE) {
                         cPPC = "false";
                     }
