@@ -248,12 +248,14 @@ namespace Dbasic.EnhancedControls {
     }
     /// <summary>
     /// A grid over dataTable. Its selectionchanged event gives the current column's name and
-    /// row's number.
+    /// row's number when the user selects a cell with the mouse or the keys; a change made in code
+    /// raises none.
     /// </summary>
     public class CEnhancedTable : DataGrid, IEnhancedControl {
         public string name;
         public DataTable dataTable;
         private b4p b4p;
+        private bool byUser;
         public CEnhancedTable(b4p b4p, string name) {
             this.b4p = b4p;
             this.name = name;
@@ -274,6 +276,26 @@ namespace Dbasic.EnhancedControls {
             column.Width = width;
             column.ReadOnly = readOnly;
             TableStyles[0].GridColumnStyles.Add(column);
+            // Bound again, so that the grid finds its cells under the mouse.
+            DataSource = null;
+            DataSource = dataTable;
+        }
+        protected override void OnMouseDown(MouseEventArgs e) {
+            byUser = true;
+            base.OnMouseDown(e);
+            byUser = false;
+        }
+        protected override bool ProcessDialogKey(Keys keyData) {
+            byUser = true;
+            bool processed = base.ProcessDialogKey(keyData);
+            byUser = false;
+            return processed;
+        }
+        protected override bool ProcessKeyPreview(ref Message m) {
+            byUser = true;
+            bool processed = base.ProcessKeyPreview(ref m);
+            byUser = false;
+            return processed;
         }
         public void AddRow(object[] values) {
             dataTable.Rows.Add(values);
@@ -285,7 +307,11 @@ namespace Dbasic.EnhancedControls {
             return inView ? dataTable.DefaultView[row][columnName] : dataTable.Rows[row][columnName];
         }
         public void AddEvents() {
-            CurrentCellChanged += delegate { b4p.CEnhancedObject.Raise(name, "selectionchanged", TableStyles[0].GridColumnStyles[CurrentCell.ColumnNumber].MappingName, CurrentCell.RowNumber.ToString(b4p.cul)); };
+            CurrentCellChanged += delegate {
+                if (byUser) {
+                    b4p.CEnhancedObject.Raise(name, "selectionchanged", TableStyles[0].GridColumnStyles[CurrentCell.ColumnNumber].MappingName, CurrentCell.RowNumber.ToString(b4p.cul));
+                }
+            };
         }
         public void AddRunTimeEvent(string eventName, string subName) {
             b4p.CEnhancedObject.AddRunTimeEvent(this, name, eventName, subName);

@@ -16,8 +16,12 @@ namespace Dbasic {
             double number;
             return double.TryParse(text, NumberStyles.Float, b4p.cul, out number) ? "true" : "false";
         }
+        /// <summary>
+        /// The device hands a program its arguments as one text, which the program reads as it
+        /// likes; so the text, quoted for Mono, comes to the program as one argument.
+        /// </summary>
         public void Shell(string program, string arguments) {
-            Process.Start(program, arguments);
+            Process.Start(program, "'" + arguments.Replace("'", "'\\''") + "'");
         }
         public Bitmap GetBitmapFromResource(string name) {
             return new Bitmap(Assembly.GetExecutingAssembly().GetManifestResourceStream(name));

@@ -3,7 +3,8 @@
 # /My Documents; the Pocket Outlook store (/Pocket Outlook, see stubs/Email.cs); and the stand-ins
 # for the device programs tmail.exe and notes.exe (in /windows) and FlexMail.exe (in
 # /Program Files/FlexMail, registered as FlexMail's InstallDir). Each stand-in records the
-# arguments that it was started with, a line appended to <program>.log beside it.
+# arguments that it was started with (the text that Other.Shell hands on), a line appended to
+# <program>.log beside it.
 set -e
 mkdir -p "/My Documents" "/Pocket Outlook/Outbox" /windows "/Program Files/FlexMail"
 touch "/Pocket Outlook/Accounts.txt" "/Pocket Outlook/Contacts.txt"
@@ -11,10 +12,7 @@ for program in /windows/tmail.exe /windows/notes.exe "/Program Files/FlexMail/Fl
     cat > "$program" <<'STANDIN'
 #!/bin/sh
 # Stand-in for a device program: records the arguments that it was started with in <program>.log.
-for argument in "$@"; do
-    printf '"%s" ' "$argument"
-done >> "$0.log"
-echo >> "$0.log"
+printf '%s\n' "$*" >> "$0.log"
 STANDIN
     chmod +x "$program"
 done
