@@ -17,6 +17,8 @@ namespace Dbasic.Tests {
         private const string FlexMail = "/Program Files/FlexMail/FlexMail.exe";
         private const string Recipients = "John Smith <john@example.com>; jane@example.com";
         private static readonly string Body = "GPS Location. " + DateTime.Now.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture) + "  \\d\\d:\\d\\d:\\d\\d\r\n\r\n" + Regex.Escape("My GPS Location: \r\n48.117300,11.516666\r\n\r\nGoogle Maps: \r\nhttp://maps.google.com/maps?f=q&t=m&q=48.117300%2C11.516666&hl=en&mrt=loc");
+        private readonly string accounts = File.ReadAllText(Store + "Accounts.txt");
+        private readonly string contacts = File.ReadAllText(Store + "Contacts.txt");
         public MailTests() {
             File.WriteAllLines(Store + "Accounts.txt", new[] { "ActiveSync", "Work", "Home" });
             File.WriteAllLines(Store + "Contacts.txt", new[] { "Zed;Zulu;z@example.com", "Anna;Smith;anna@example.com;;a.smith@example.org" });
@@ -29,9 +31,10 @@ namespace Dbasic.Tests {
             File.Delete(FlexMail + ".log");
         }
         public void Dispose() {
-            File.WriteAllText(Store + "Accounts.txt", "");
-            File.WriteAllText(Store + "Contacts.txt", "");
-            Microsoft.Win32.Registry.CurrentUser.DeleteSubKeyTree(Services);
+            File.WriteAllText(Store + "Accounts.txt", accounts);
+            File.WriteAllText(Store + "Contacts.txt", contacts);
+            Microsoft.Win32.Registry.CurrentUser.DeleteSubKeyTree(Services + "\\ActiveSync");
+            Microsoft.Win32.Registry.CurrentUser.DeleteSubKeyTree(Services + "\\Flex");
         }
         private static App Start(string settings) {
             File.WriteAllText(App.SettingsFile, "COM=4\r\nBaud=4800\r\nLink Type=Both\r\nDate Format=dd/mm/yyyy\r\nTime Format=HH:mm:ss\r\nMail Application=Pocket Outlook\r\n" + settings);

@@ -13,9 +13,6 @@ namespace Dbasic.Tests {
         public ShareTests() {
             File.Delete("/windows/tmail.exe.log");
             File.Delete("/windows/notes.exe.log");
-            foreach (string note in Directory.GetFiles(Notes, "GPSLocation_*.pwi")) {
-                File.Delete(note);
-            }
         }
 
         [Fact]
@@ -35,12 +32,13 @@ namespace Dbasic.Tests {
         [Fact]
         public void NoteIsWrittenToMyDocumentsAndOpenedInNotes() {
             File.WriteAllText(App.SettingsFile, "COM=4\r\nBaud=4800\r\nLink Type=Google link\r\nDate Format=dd/mm/yyyy\r\nTime Format=HH:mm:ss\r\n");
+            string[] before = Directory.GetFiles(Notes);
             using (App app = new App()) {
                 app.ConnectWithFix();
                 app.Click("__main_ibtnnotes");
                 Assert.Equal("Create Note ?", app.Answer(DialogResult.Yes));
                 string opened = App.Until(() => File.Exists("/windows/notes.exe.log") ? File.ReadAllText("/windows/notes.exe.log") : null);
-                string note = Directory.GetFiles(Notes, "GPSLocation_*.pwi").Single();
+                string note = Directory.GetFiles(Notes).Except(before).Single();
                 Assert.Equal("\\My Documents\\" + Path.GetFileName(note) + "\n", opened);
                 DateTime written = DateTime.ParseExact(Path.GetFileName(note), "'GPSLocation_'yyyy-MM-dd_HH-mm-ss'.pwi'", CultureInfo.InvariantCulture);
                 string[] lines = File.ReadAllLines(note);
