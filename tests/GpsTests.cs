@@ -33,7 +33,7 @@ namespace Dbasic.Tests {
         }
 
         [Fact]
-        public void OnlyWholeSentencesWithARightChecksumAndAFixChangeThePosition() {
+        public void OnlySentencesWithARightChecksumAndAFixChangeThePosition() {
             File.WriteAllText(App.SettingsFile, "COM=4\r\nBaud=4800\r\nBacklight=Dim\r\n");
             using (App app = new App()) {
                 app.Receiver("$GPRMC,225446,A,3352.1292,S,15112.6120,W,000.5,054.7,191194,020.3,E*71",
