@@ -95,12 +95,19 @@ namespace Dbasic.Tests {
             Environment.SetEnvironmentVariable("COM4", port);
         }
         /// <summary>
-        /// Connects to a receiver that sends a fix and waits until the position shows.
+        /// Connects to a receiver that sends these sentences (a fix where none are given) and
+        /// waits until the fix at 48.117300 N shows.
         /// </summary>
-        public void ConnectWithFix() {
-            Receiver(Fix);
+        public void ConnectWithFix(params string[] sentences) {
+            Receiver(sentences.Length == 0 ? new[] { Fix } : sentences);
             Wait(Click("__main_ibtnconnect"));
             Until(() => Text("__main_lbllatitudev") == "48.117300 N" ? "fix" : null);
+        }
+        /// <summary>
+        /// Waits until a device stand-in has written its log, and returns the log.
+        /// </summary>
+        public static string Log(string path) {
+            return Until(() => File.Exists(path) ? File.ReadAllText(path) : null);
         }
         public bool Ended(int seconds = 10) {
             return thread.Join(seconds * 1000);

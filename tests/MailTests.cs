@@ -90,7 +90,7 @@ namespace Dbasic.Tests {
                 Assert.Equal("A New mail is created in the outbox of pocket outlook.", app.Answer());
                 string mail = File.ReadAllText(Directory.GetFiles(Store + "Outbox/Work").Single());
                 Assert.Matches("^To: \"John Smith\" <john@example\\.com>; jane@example\\.com\r\nSubject: GPS Location\r\n\r\n" + Body + "$", mail);
-                Assert.Equal("-service\n", App.Until(() => File.Exists("/windows/tmail.exe.log") ? File.ReadAllText("/windows/tmail.exe.log") : null));
+                Assert.Equal("-service\n", App.Log("/windows/tmail.exe.log"));
             }
         }
 
@@ -102,7 +102,7 @@ namespace Dbasic.Tests {
                 app.Answer(DialogResult.Yes);
                 App.Until(() => app.Shows("__settings_frmchoosecontact") ? "shown" : null);
                 app.Wait(app.Click("__settings_mnuchoosecontactok"));
-                string started = App.Until(() => File.Exists(FlexMail + ".log") ? File.ReadAllText(FlexMail + ".log") : null);
+                string started = App.Log(FlexMail + ".log");
                 Assert.Matches("^-new -service \"Flex One\" -to \"John Smith <john@example\\.com>; jane@example\\.com\" -subject \"GPS Location\" -body \"" + Body + "\"\n$", started);
             }
         }

@@ -25,7 +25,7 @@ namespace Dbasic.Tests {
                 app.Wait(click);
                 app.Click("__main_ibtnsms");
                 app.Answer(DialogResult.Yes);
-                Assert.Equal("-service \"SMS\" -to \"\" -body \"My GPS Location: \r\n48.117300,11.516666\"\n", App.Until(() => File.Exists("/windows/tmail.exe.log") ? File.ReadAllText("/windows/tmail.exe.log") : null));
+                Assert.Equal("-service \"SMS\" -to \"\" -body \"My GPS Location: \r\n48.117300,11.516666\"\n", App.Log("/windows/tmail.exe.log"));
             }
         }
 
@@ -37,7 +37,7 @@ namespace Dbasic.Tests {
                 app.ConnectWithFix();
                 app.Click("__main_ibtnnotes");
                 Assert.Equal("Create Note ?", app.Answer(DialogResult.Yes));
-                string opened = App.Until(() => File.Exists("/windows/notes.exe.log") ? File.ReadAllText("/windows/notes.exe.log") : null);
+                string opened = App.Log("/windows/notes.exe.log");
                 string note = Directory.GetFiles(Notes).Except(before).Single();
                 Assert.Equal("\\My Documents\\" + Path.GetFileName(note) + "\n", opened);
                 DateTime written = DateTime.ParseExact(Path.GetFileName(note), "'GPSLocation_'yyyy-MM-dd_HH-mm-ss'.pwi'", CultureInfo.InvariantCulture);
@@ -68,9 +68,7 @@ namespace Dbasic.Tests {
         public void WithoutSatellitesSmsAndNoteDoNothing() {
             File.Delete(App.SettingsFile);
             using (App app = new App()) {
-                app.Receiver("$GPGGA,123519,4807.038,N,01131.000,E,1,00,0.9,545.4,M,46.9,M,,*4F");
-                app.Wait(app.Click("__main_ibtnconnect"));
-                App.Until(() => app.Text("__main_lbllatitudev") == "48.117300 N" ? "fix" : null);
+                app.ConnectWithFix("$GPGGA,123519,4807.038,N,01131.000,E,1,00,0.9,545.4,M,46.9,M,,*4F");
                 app.Wait(app.Click("__main_ibtnsms"));
                 app.Wait(app.Click("__main_ibtnnotes"));
                 Assert.False(File.Exists("/windows/tmail.exe.log") || File.Exists("/windows/notes.exe.log"));
