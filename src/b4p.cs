@@ -448,7 +448,10 @@ namespace Dbasic {
         /// </summary>
         private string __main_disconnect() {
             try {
-                __main_serial.PortOpen = false;
+                // There is no port to close when the first connect failed before it was made.
+                if (__main_serial != null) {
+                    __main_serial.PortOpen = false;
+                }
                 __main_timer1.Enabled = false;
                 var__main_serialportconnected = "false";
                 __main_ibtnconnect.Text = "Connect";
@@ -859,6 +862,7 @@ namespace Dbasic {
                 return "";
             } catch (Exception ex) {
                 lastError = ex;
+                CloseStream("_settings_f1");
                 return ShowFailure("Could not Write Settings.", "__settings_writesettings");
             }
         }
@@ -1185,6 +1189,7 @@ namespace Dbasic {
                 return "";
             } catch (Exception ex) {
                 lastError = ex;
+                CloseStream("_main_f1");
                 return ShowFailure("Could not create Note.", "__main_ibtnnotes_click");
             }
         }

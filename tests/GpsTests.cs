@@ -64,6 +64,17 @@ namespace Dbasic.Tests {
         }
 
         [Fact]
+        public void APortTextThatIsNoNumberWarnsAndKeepsTheProgramOpen() {
+            File.WriteAllText(App.SettingsFile, "COM=\r\n");
+            using (App app = new App()) {
+                IAsyncResult click = app.Click("__main_ibtnconnect");
+                Assert.Equal("Could not Connect to Serial Port .", app.Answer());
+                app.Wait(click);
+                Assert.Equal("Connect", app.Text("__main_ibtnconnect"));
+            }
+        }
+
+        [Fact]
         public void ClipboardCopiesTheMessageOnlyAfterAFix() {
             using (App app = new App()) {
                 app.Receiver("$GPRMC,225446,V,4807.038,N,01131.000,E,000.5,054.7,191194,020.3,E*67", "$GPRMC,225446,V,4807.038,N,01131.000,E,000.5,054.7,191194,020.3,E*67", App.Fix);
