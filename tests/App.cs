@@ -25,6 +25,7 @@ namespace Dbasic.Tests {
         public StringWriter Output = new StringWriter();
         private Thread thread;
         private Process receiver;
+        private IAsyncResult lastCall;
         public App() {
             Console.SetOut(Output);
             thread = new Thread(() => new b4p(new string[0]));
@@ -58,7 +59,7 @@ namespace Dbasic.Tests {
         /// Clicks a button or menu and returns at once; Wait() waits until its sub has ended.
         /// </summary>
         public IAsyncResult Click(string name) {
-            return Main.BeginInvoke((Action)(() => {
+            return lastCall = Main.BeginInvoke((Action)(() => {
                 object control = Program.htControls[name];
                 if (control is MenuItem) {
                     ((MenuItem)control).PerformClick();
@@ -68,19 +69,21 @@ namespace Dbasic.Tests {
             }));
         }
         public IAsyncResult Sub(string name, params string[] values) {
-            return Main.BeginInvoke((Action)(() => ((Delegate)Program.htSubs[name]).DynamicInvoke(values)));
+            return lastCall = Main.BeginInvoke((Action)(() => ((Delegate)Program.htSubs[name]).DynamicInvoke(values)));
         }
         public void Wait(IAsyncResult call) {
             Assert.True(call.AsyncWaitHandle.WaitOne(10000), "The sub did not end.");
             Main.EndInvoke(call);
         }
         /// <summary>
-        /// Waits for a message box, presses its button for the answer, and returns its text.
+        /// Waits for a message box, presses its button for the answer, waits until it has gone,
+        /// so that the next call can't find it again, and returns its text.
         /// </summary>
         public string Answer(DialogResult answer = DialogResult.OK) {
             Form box = Until(() => Application.OpenForms.Cast<Form>().FirstOrDefault(form => form.GetType().Name == "MessageBoxForm" && form.Visible));
             string text = (string)box.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(box);
             box.Invoke((Action)(() => box.Controls.OfType<Button>().First(button => button.Text == answer.ToString()).PerformClick()));
+            Until(() => box.Visible && !box.IsDisposed ? null : box);
             return text;
         }
         /// <summary>
@@ -114,6 +117,11 @@ namespace Dbasic.Tests {
         }
         public void Dispose() {
             if (thread.IsAlive) {
+                // The last sub ends first: a close made inside its message box's loop would leave
+                // the program's own loop running.
+                if (lastCall != null) {
+                    lastCall.AsyncWaitHandle.WaitOne(10000);
+                }
                 Program.quitFlag = true;
                 Main.BeginInvoke((Action)Main.Close);
                 thread.Join(10000);
