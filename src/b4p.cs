@@ -109,8 +109,8 @@ namespace Dbasic {
         private Serial.Serial __main_serial;
         private System.Hardware __main_hw;
         private Registry.Registry __main_reg;
-        private object var__settings_accounts;
-        private object var__settings_contacts;
+        private string[] var__settings_accounts;
+        private string[] var__settings_contacts;
         private static void Main(string[] args) {
             new b4p(args);
         }
@@ -201,7 +201,7 @@ namespace Dbasic {
             htStreams.Clear();
             foreach (DictionaryEntry entry in htControls) {
                 object control = entry.Value;
-                if (control is Dbasic.EnhancedControls.CEnhancedForm && control != (object)mainForm) {
+                if (control is Dbasic.EnhancedControls.CEnhancedForm && control != mainForm) {
                     ((Dbasic.EnhancedControls.CEnhancedForm)control).Close();
                 } else if (control is System.Windows.Forms.Timer) {
                     ((System.Windows.Forms.Timer)control).Enabled = false;
@@ -400,7 +400,7 @@ namespace Dbasic {
                 if (__settings_tblcontacts.dataTable.Columns.Count == 0) {
                     __settings_tblcontacts.AddCol(typeof(string), "Contacts", 400, false);
                     __settings_tblcontacts.Font = new Font(__settings_tblcontacts.Font.Name, 8f, __settings_tblcontacts.Font.Style);
-                    __settings_tblcontacts.GridLineColor = Color.FromArgb(__settings_tblcontacts.propColor.ToArgb());
+                    __settings_tblcontacts.GridLineColor = __settings_tblcontacts.propColor;
                 }
                 // The old entries are removed so RegisterObject can re-add these names without a
                 // duplicate-key error.
@@ -549,7 +549,7 @@ namespace Dbasic {
                     RegisterObject("__main_emailsender", __main_emailsender);
                     var__settings_accounts = __main_emailsender.GetAccounts();
                     __settings_cbxpoaccounts.Items.Clear();
-                    foreach (string entry in (string[])var__settings_accounts) {
+                    foreach (string entry in var__settings_accounts) {
                         string account = entry == null ? "" : entry;
                         if (account.ToLower(cul) != "activesync") {
                             __settings_cbxpoaccounts.Items.Add(account);
@@ -574,7 +574,7 @@ namespace Dbasic {
                     __main_reg.RootKey(2147483649u);
                     var__settings_accounts = __main_reg.GetSubKeyNames("Software\\WebIS\\Mail2\\Services");
                     __settings_cbxflexmaccounts.Items.Clear();
-                    foreach (string entry in (string[])var__settings_accounts) {
+                    foreach (string entry in var__settings_accounts) {
                         string service = entry == null ? "" : entry;
                         if (service.ToLower(cul) != "activesync") {
                             // The combo shows each service's ServiceName value, not its subkey
@@ -607,7 +607,7 @@ namespace Dbasic {
                 if (__settings_tbxchoosecontact.Text.Length > 0) {
                     var__settings_contacts = __settings_tbxchoosecontact.Text.Split(';');
                     __settings_tbxchoosecontact.Text = "";
-                    foreach (string item in (string[])var__settings_contacts) {
+                    foreach (string item in var__settings_contacts) {
                         string entry = item == null ? "" : item;
                         string displayName;
                         string address;
